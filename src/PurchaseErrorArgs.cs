@@ -1,0 +1,9 @@
+using System;
+
+public class PurchaseErrorArgs : EventArgs
+{
+    public string ProductId
+    {
+        get; set;
+    }
+}

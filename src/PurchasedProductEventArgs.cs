@@ -1,0 +1,14 @@
+using System;
+
+public class PurchasedProductEventArgs : EventArgs
+{
+    public PurchasedProductEventArgs(string productId)
+    {
+        ProductId = productId;
+    }
+
+    public string ProductId
+    {
+        get; private set;
+    }
+}
