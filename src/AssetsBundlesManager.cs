@@ -24,6 +24,8 @@ public class PreloadBundleInformation
 
 public class AssetsBundlesManager : MonoBehaviour
 {
+    public static string ServerURL { get { return Configuration.Instance.assetBundlesServer; } }
+
     private AssetBundlesMap assetBundlesMap;
 
     public AssetBundlesMap AssetBundlesMap

@@ -68,9 +68,9 @@ public class BuyCoinsController : MonoBehaviour
 
     private void BuyCoinsButtonClick()
     {
-        // In Normal mode a click opens the offer flow, and does nothing while payments are
+        // In purchases mode a click opens the offer flow, and does nothing while payments are
         // uninitialized; any other mode grants coins through the ad popup.
-        if (ApplicationManager.Instance.CurrentMode == ApplicationMode.Normal)
+        if (ApplicationManager.Instance.CurrentMode == ApplicationManager.Mode.prch)
         {
             if (PaymentManager.Instance.IsInitialized)
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using Offers;
+using AssetBundleManager = AssetsBundlesManager;
 
 /// <summary>
 /// Builds sample offer popups in code and returns most of them as compact JSON strings, so offers

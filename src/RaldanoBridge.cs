@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Symphony.Unity.Common.Networking;
 using UnityEngine;
 
 /// <summary>

@@ -62,7 +62,7 @@ public class SpinButtonController : MonoBehaviour
     private void OnButtonClick()
     {
         CoinsController.Instance.TryEnableDoubleButton(false);
-        Offers.OffersManager.Instance.RegisterTouch(ScenarioLocation.SpinButton);
+        Offers.OffersManager.Instance.RegisterTouch((int)ScenarioLocation.SpinButton);
         Pressed = true;
         StopAnimation();
         // Stopping and then restarting sets the idle timer back to a full 15 seconds after every

@@ -5,10 +5,6 @@ using System.Collections;
 
 using System;
 
-using com.unity.mgs.myapi.domain.dto;
-using com.unity.mgs.myapi.domain.util;
-using com.unity.mgs.symevan.util;
-using com.unity.mgs.symevan.scenario.monetizationofferscenario.domain.model;
 
 namespace Offers
 {
@@ -328,7 +324,7 @@ public class OffersManager : BaseGenericSingleton<OffersManager>
 			// first.
 			elements = view.GetComponentsInChildren<UIElement>(true);
 		}
-		for (int i = 0; i < offerUI.actionsData.Count; i++)
+		for (int i = 0; i < offerUI.actionsData.Length; i++)
 		{
 			ActionData data = offerUI.actionsData[i];
 			OfferPopupAction action = actionsFactory.GetAction(data, elements);

@@ -1,0 +1,5 @@
+public enum AndroidPlatform
+{
+    Google,
+    Amazon,
+}

@@ -1,0 +1,55 @@
+using Billing;
+
+/// <summary>
+/// Sells the products through Google Play. The store is inited when it answers ready; each
+/// purchase comes back paid through OnPurchasedProduct or unpaid through OnError.
+/// </summary>
+public class AndroidPurchaseManager : PurchaseManager
+{
+    private readonly AppStore store;
+
+    public AndroidPurchaseManager()
+    {
+        store = new AppStore(AndroidPlatform.Google);
+    }
+
+    public override string GetProductPriceById(string sku)
+    {
+        return store.GetPrice(sku);
+    }
+
+    public override void Purchase(string sku)
+    {
+        store.Purchase(sku, OnPurchaseFinished);
+    }
+
+    protected override void Init()
+    {
+        store.Init(OnStoreReady);
+    }
+
+    private void OnPurchaseFinished(string sku, bool paid, string info)
+    {
+        if (paid)
+        {
+            OnPurchasedProduct(sku);
+        }
+        else
+        {
+            OnError(sku);
+            RaldanoBridge.SendEvent("Failed to purchase product " + info, 107L);
+        }
+    }
+
+    private void OnStoreReady(bool ready)
+    {
+        if (ready)
+        {
+            IsInited = true;
+        }
+        else
+        {
+            RaldanoBridge.SendEvent("Error during payment manager initialization", 104L);
+        }
+    }
+}

@@ -1,0 +1,5 @@
+public enum DebugPanelGroup
+{
+    Offers,
+    AssetBundles,
+}

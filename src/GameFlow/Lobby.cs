@@ -1,0 +1,7 @@
+namespace Slots.GameFlow
+{
+    public class Lobby
+    {
+        public Scene Scene { get; set; }
+    }
+}

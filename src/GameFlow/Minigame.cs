@@ -1,0 +1,7 @@
+namespace Slots.GameFlow
+{
+    public class Minigame
+    {
+        public Scene Scene { get; set; }
+    }
+}

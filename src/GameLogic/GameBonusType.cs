@@ -1,0 +1,7 @@
+namespace GameLogic
+{
+    public enum GameBonusType
+    {
+        GBT_COINS
+    }
+}

@@ -1,0 +1,10 @@
+namespace GameLogic
+{
+    /// <summary>
+    /// The coins one pay line won.
+    /// </summary>
+    public class GameTotalWinRecord
+    {
+        public long value;
+    }
+}

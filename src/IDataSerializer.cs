@@ -1,0 +1,6 @@
+public interface IDataSerializer
+{
+    string Serialize(object obj);
+
+    T Deserialize<T>(string text);
+}

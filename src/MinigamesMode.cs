@@ -1,0 +1,6 @@
+public enum MinigamesMode
+{
+    Coins,
+    Ad,
+    AdAndCoins,
+}

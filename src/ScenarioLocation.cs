@@ -1,0 +1,19 @@
+public enum ScenarioLocation
+{
+    Applauch,
+    Unpause,
+    UltraWin,
+    ReturnToLobby,
+    OutOfCoinsSpin,
+    LevelUnlocked,
+    MegaWin,
+    BuyCoins,
+    GiftCoins,
+    DoublerLost,
+    QuitApplication,
+    AlmostOutOfCoins,
+    SuccessfulPurchase,
+    MoreGames,
+    Tray,
+    SpinButton,
+}
