@@ -110,7 +110,7 @@ namespace Example
                 "odometer", Add<Odometer>(scene, "Odometer", "label", Add<UILabel>(scene, "OdometerLabel")),
                 "winLabel", Add<UILabel>(scene, "WinLabel"), "doubleButton", doubler, "coinsFX", Add<ParticleSystem>(scene, "CoinsFX"),
                 "buyCoinsController", buyCoins,
-                "coinsAnimation", Add<CoinsAnimation>(scene, "CoinsAnimation", "label", Add<UILabel>(scene, "CoinsAnimationLabel")));
+                "coinsAnimation", Add<CoinsAnimation>(scene, "CoinsAnimation", "label", Hidden<UILabel>(scene, "CoinsAnimationLabel")));
             Set(buyCoins, "coinsController", coins);
 
             var rows = Enumerable.Range(0, 3).Select(row => new DiamondsAnimationsRow

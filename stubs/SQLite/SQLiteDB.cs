@@ -28,6 +28,8 @@ public class SQLiteDB
             db.Dispose();
             throw new Exception(string.Format("Could not open database {0}: {1}", path, message));
         }
+        // The bundled build enforces foreign keys; plain SQLite, which the plug-in wraps, does not.
+        raw.sqlite3_exec(db, "PRAGMA foreign_keys = OFF");
         Handle = db;
     }
 
