@@ -129,18 +129,21 @@ namespace Example
             var bet = Add<BetController>(scene, "Bet", "betDownButton", Add<UIButton>(scene, "BetDownButton"),
                 "betUpButton", Add<UIButton>(scene, "BetUpButton"), "betLabel", Add<UILabel>(scene, "BetLabel"));
             var spinButton = Add<UIButton>(scene, "SpinButton");
-            var spin = Add<SpinButtonController>(scene, "SpinButtonController", "button", spinButton);
-            Add<AnimatedFillSprite>(spinButton.gameObject, "SpinButtonGlow").gameObject.AddComponent<UISprite>();
+            var spin = Hidden<SpinButtonController>(scene, "SpinButtonController", "button", spinButton);
+            spin.gameObject.AddComponent<Animation>();
+            Add<ParticleSystem>(spin.gameObject, "SpinButtonParticles");
+            spin.gameObject.SetActive(true);
+            Animated<UISprite, AnimatedFillSprite>(spinButton.gameObject, "SpinButtonGlow");
 
             var gift = Add<UIButton>(scene, "GiftButton");
             Add<GiftCoinsController>(scene, "GiftCoins", "animationDelay", 0.5f, "buttons", new[] { gift },
                 "coinsController", coins, "giftLabel", Add<UILabel>(scene, "GiftLabel"), "mainAnimation", Add<Animation>(scene, "GiftAnimation"));
             Add<GiftTimeLabel>(scene, "GiftTimeLabel", "template", "{0}");
-            Add<AnimatedFillTexture>(gift.gameObject, "GiftTimeFill").gameObject.AddComponent<UITexture>();
+            Animated<UITexture, AnimatedFillTexture>(gift.gameObject, "GiftTimeFill");
 
             Add<AnimatedOffset>(scene, "ReelsShine").material = new Material();
-            Add<AnimatedPanelClip>(scene, "WinLine").gameObject.AddComponent<UIPanel>();
-            Add<AnimatedPanelClipY>(scene, "FreeSpinsBanner").gameObject.AddComponent<UIPanel>();
+            Animated<UIPanel, AnimatedPanelClip>(scene, "WinLine");
+            Animated<UIPanel, AnimatedPanelClipY>(scene, "FreeSpinsBanner");
 
             Add<UIBridge>(scene, "UIBridge", "betController", bet, "coinsController", coins, "diamondsController", diamonds,
                 "spinButtonController", spin, "gameMechanic", GameLogic.GameLogicList.MythicMaiden);
@@ -183,6 +186,16 @@ namespace Example
         private static DiamondsAnimation DiamondsAnimation(GameObject parent, string name)
         {
             return Add<DiamondsAnimation>(parent, name, "animationComponent", new GameObject { name = name + "Animation" }.AddComponent<Animation>());
+        }
+
+        /// <summary>
+        /// A widget with the helper that copies an animated field into it.
+        /// </summary>
+        private static void Animated<TWidget, THelper>(GameObject parent, string name) where TWidget : Component where THelper : Component
+        {
+            var widget = Hidden<TWidget>(parent, name);
+            widget.gameObject.AddComponent<THelper>();
+            widget.gameObject.SetActive(true);
         }
 
         public static T Add<T>(GameObject parent, string name, params object[] fields) where T : Component

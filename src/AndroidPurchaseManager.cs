@@ -1,16 +1,21 @@
 using Billing;
 
 /// <summary>
-/// Sells the products through Google Play. The store is inited when it answers ready; each
-/// purchase comes back paid through OnPurchasedProduct or unpaid through OnError.
+/// Sells the products through an Android store, Google Play unless a subclass names another. The
+/// store is inited when it answers ready; each purchase comes back paid through OnPurchasedProduct
+/// or unpaid through OnError.
 /// </summary>
 public class AndroidPurchaseManager : PurchaseManager
 {
     private readonly AppStore store;
 
-    public AndroidPurchaseManager()
+    public AndroidPurchaseManager() : this(AndroidPlatform.Google)
     {
-        store = new AppStore(AndroidPlatform.Google);
+    }
+
+    protected AndroidPurchaseManager(AndroidPlatform platform)
+    {
+        store = new AppStore(platform);
     }
 
     public override string GetProductPriceById(string sku)

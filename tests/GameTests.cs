@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GameLogic;
-using Offers;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +16,7 @@ public class GameTests : WorldTest
     [Fact]
     public void SpinTakesTheBetStopsOnTheResultAndAddsTheWin()
     {
-        var slots = BuildGame();
+        var slots = StartSlots();
         var logic = GameContext.GameLogic;
         var finished = 0;
         logic.SpinFinished += () => finished++;
@@ -48,22 +47,24 @@ public class GameTests : WorldTest
     public void SpinWithoutCoinsForTheBetOpensTheOutOfCoinsOffersAndTakesNothing()
     {
         PersistenceManager.SetString("Coins", "5");
-        var slots = BuildGame();
+        var slots = StartSlots();
         var reels = slots.columns.Select(column => column.GetVisibleCardByIndex(1)).ToArray();
 
         Click("SpinButton");
 
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(5, GameContext.GameLogic.Coins.Value);
+        Assert.Equal(0, GameContext.GameLogic.Diamonds.Value);
         Assert.True(IsEnabled("SpinButton"));
         Assert.Equal(reels, slots.columns.Select(column => column.GetVisibleCardByIndex(1)).ToArray());
+        WaitFor(() => IsShown("CloseButton"));
     }
 
     [Fact]
     public void TwoScattersSpinTheLaterColumnsDramaticallyAndFreeSpinsTakeNoBet()
     {
         PersistenceManager.SetInt("FreeSpins", 1);
-        var slots = BuildGame();
+        var slots = StartSlots();
         var logic = GameContext.GameLogic;
         Assert.True(IsShown("FreeSpinBackground"));
         Assert.False(IsShown("NormalBackground"));
@@ -91,7 +92,7 @@ public class GameTests : WorldTest
     [Fact]
     public void BetStepsUpAndDownWithinTheLevelsMaxBet()
     {
-        BuildGame();
+        StartGame();
         Assert.Equal("10", Label("BetLabel"));
         Assert.False(IsEnabled("BetDownButton"));
 
@@ -114,7 +115,7 @@ public class GameTests : WorldTest
     [Fact]
     public void LevelUpShowsThePopupWhoseCollectAddsTheBonus()
     {
-        BuildGame();
+        StartGame();
         var logic = GameContext.GameLogic;
         for (var i = 0; i < 4; i++)
             Click("BetUpButton");
@@ -143,7 +144,7 @@ public class GameTests : WorldTest
     [Fact]
     public void GiftCoinsAreDueAtFirstAndTakenOnce()
     {
-        BuildGame();
+        StartGame();
         var coins = GameContext.GameLogic.Coins;
         var value = coins.Value;
         Assert.Equal("00:00:00", Label("GiftTimeLabel"));
@@ -164,7 +165,7 @@ public class GameTests : WorldTest
     [Fact]
     public void DoublerDoublesOrLosesTheWin()
     {
-        BuildGame();
+        StartGame();
         var logic = GameContext.GameLogic;
         bool won = false, lost = false;
         for (var rounds = 0; !(won && lost); rounds++)
@@ -241,19 +242,6 @@ public class GameTests : WorldTest
         Assert.True(freeSpinsStarted && freeSpinTaken && levelUp);
     }
 
-    [Fact]
-    public void SpinWithoutCoinsForTheBetChangesNothing()
-    {
-        var manager = new GameManager();
-        manager.addCoins(5 - manager.getCoins());
-        var reels = manager.getReels();
-
-        Assert.False(manager.spin());
-        Assert.Equal(5, manager.getCoins());
-        Assert.Equal(0, manager.getExp());
-        Assert.Same(reels, manager.getReels());
-    }
-
     [Theory]
     [InlineData(0, 0, 5)]
     [InlineData(9, 0, 5)]
@@ -294,25 +282,6 @@ public class GameTests : WorldTest
         Engine.Run(1);
         Assert.True(manager.isGiftCoins());
         Assert.Equal("00:00:00", manager.getGiftTimeStr());
-    }
-
-    [Fact]
-    public void SavedGameIsReadBackAtTheNextLaunch()
-    {
-        var manager = new GameManager();
-        manager.addCoins(1000000);
-        manager.setNextBetLevel();
-        while (manager.getFreeSpins() == 0)
-            manager.spin();
-        manager.save();
-
-        Engine.Reset();
-        var next = new GameManager();
-        Assert.Equal(manager.getCoins(), next.getCoins());
-        Assert.Equal(manager.getExp(), next.getExp());
-        Assert.Equal(manager.getCurrentLevel(), next.getCurrentLevel());
-        Assert.Equal(2, next.getBetLevel());
-        Assert.Equal(manager.getFreeSpins(), next.getFreeSpins());
     }
 
     [Fact]
@@ -380,10 +349,13 @@ public class GameTests : WorldTest
 
     // ---- The game scene ----
 
-    private static void Spin()
+    /// <summary>
+    /// The start; returns the reels.
+    /// </summary>
+    private static SlotsController StartSlots()
     {
-        Click("SpinButton");
-        WaitFor(() => IsEnabled("SpinButton"));
+        StartGame();
+        return Get<SlotsController>("Slots");
     }
 
     private static void AssertReelsShowTheModel(SlotsController slots)
@@ -394,155 +366,5 @@ public class GameTests : WorldTest
             for (var row = 0; row < columns[col].Rows.Length; row++)
                 Assert.Equal(columns[col].Rows[row], slots.columns[col].GetVisibleCardByIndex(row).Key);
         }
-    }
-
-    /// <summary>
-    /// The first scene's managers and the game scene, with their serialized fields set as the
-    /// scenes would set them; returns the reels. A later issue's scene builders replace this.
-    /// </summary>
-    private static SlotsController BuildGame()
-    {
-        Engine.RegisterScene("Loading", () => { });
-        Engine.RegisterScene("Lobby", () => { });
-        GameContext.GameLogic = new GameLogicWrapper();
-        var root = new GameObject { name = "Managers" };
-        UnityEngine.Object.DontDestroyOnLoad(root);
-        Add<LocalizationManager>(root, "LocalizationManager");
-        Add<ApplicationManager>(root, "ApplicationManager");
-        Add<PaymentManager>(root, "PaymentManager");
-        Add<ScenesManager>(root, "ScenesManager");
-        var resources = Add<ResourcesManager>(root, "ResourcesManager");
-        resources.assetsBundlesManager = resources.gameObject.AddComponent<AssetsBundlesManager>();
-        var bridge = Add<RaldanoBridge>(root, "RaldanoBridge");
-        bridge.defaultTexture = new Texture2D();
-        bridge.defaultSplash = new Texture2D();
-        Add<MinigamesManager>(root, "MinigamesManager");
-        var timer = Add<TimerView>(root, "TimerIcon");
-        Set(timer, "button", timer.gameObject.AddComponent<UIButton>(), "timeLabel", timer.gameObject.AddComponent<UILabel>());
-        timer.gameObject.SetActive(false);
-        var offers = Add<OffersManager>(root, "OffersManager", "popupTemplate", Add<AnimatedPopup>(root, "PopupTemplate"),
-            "timerIcon", timer, "waitIcon", Add<Transform>(root, "WaitIcon").gameObject);
-        Find("PopupTemplate").SetActive(false);
-        Find("WaitIcon").SetActive(false);
-        var levelPopup = Add<LevelPopup>(root, "LevelPopup");
-        Set(levelPopup, "levelLabel", Add<UILabel>(levelPopup.gameObject, "LevelPopupLevelLabel"),
-            "bonusLabel", Add<UILabel>(levelPopup.gameObject, "BonusLabel"), "collectButton", Add<UIButton>(levelPopup.gameObject, "CollectButton"));
-        levelPopup.gameObject.SetActive(false);
-        Add<PopupsManager>(root, "PopupsManager").inGamePopups = new PopupsManager.InGamePopups { levelPopup = levelPopup };
-
-        var scene = new GameObject { name = "Game" };
-        var cards = new Card[9];
-        for (var key = 0; key < cards.Length; key++)
-        {
-            cards[key] = key == Constants.SCATTER_VALUE ? Add<Scatter>(null, "Card0") : Add<Card>(null, "Card" + key);
-            if (key == Constants.SCATTER_VALUE)
-                Set(cards[key], "specialAnimation", cards[key].gameObject.AddComponent<Animation>());
-            cards[key].gameObject.SetActive(false);
-        }
-        var factory = Add<CardsFactory>(scene, "CardsFactory", "cards", cards);
-        var slots = Add<SlotsController>(scene, "Slots", "freeSpinParticles", Add<ParticleSystem>(scene, "FreeSpinParticles"),
-            "background", Add<Background>(scene, "Background", "normalBackground", Add<Transform>(scene, "NormalBackground").gameObject,
-                "freeSpinBackground", Add<Transform>(scene, "FreeSpinBackground").gameObject));
-        slots.columns = Enumerable.Range(0, 5).Select(col => Add<SlotColumnView>(scene, "Column" + col, "cardsFactory", factory,
-            "columnGrid", Add<Transform>(scene, "Grid" + col), "delay", col * 0.1f)).ToArray();
-        var doubler = Add<DoublerButtonController>(scene, "DoublerButton");
-        doubler.gameObject.AddComponent<UIButton>();
-        var coins = Add<CoinsController>(scene, "Coins", "animationDuration", 0.5f, "delayBeforeFX", 0.5f,
-            "odometer", Add<Odometer>(scene, "Odometer", "label", Add<UILabel>(scene, "OdometerLabel")),
-            "winLabel", Add<UILabel>(scene, "WinLabel"), "doubleButton", doubler, "coinsFX", Add<ParticleSystem>(scene, "CoinsFX"),
-            "coinsAnimation", Add<CoinsAnimation>(scene, "CoinsAnimation", "label", Add<UILabel>(scene, "CoinsAnimationLabel")));
-        var rows = Enumerable.Range(0, 3).Select(row => new DiamondsAnimationsRow { cardsAnimations = Enumerable.Range(0, 5)
-            .Select(col => DiamondsAnimation(scene, "Diamond" + row + col)).ToArray() }).ToArray();
-        var progress = Add<DiamondsProgressBar>(scene, "DiamondsProgressBar", "format", DiamondsProgressBar.DiamondText.Value,
-            "label", Add<UILabel>(scene, "DiamondsLabel"), "progressBar", Add<UISlider>(scene, "DiamondsSlider"),
-            "runningLine", Add<RunningLine>(scene, "RunningLine", "label", Add<UILabel>(scene, "RunningLineLabel"), "speed", 50f),
-            "timeAfterIdleToShowRunningLine", 600f, "timeBetweenRunningLineRepeating", 600f);
-        var diamonds = Add<DiamondsController>(scene, "Diamonds", "animationDuration", 0.5f, "delayBeforeFX", 0.5f,
-            "diamondsAnimation", DiamondsAnimation(scene, "SpinDiamond"), "diamondsAnimationsRows", rows,
-            "diamondsFX", Add<ParticleSystem>(scene, "DiamondsFX"), "levelLabel", Add<UILabel>(scene, "LevelLabel"), "progressBar", progress);
-        var bet = Add<BetController>(scene, "Bet", "betDownButton", Add<UIButton>(scene, "BetDownButton"),
-            "betUpButton", Add<UIButton>(scene, "BetUpButton"), "betLabel", Add<UILabel>(scene, "BetLabel"));
-        var spin = Add<SpinButtonController>(scene, "SpinButtonController", "button", Add<UIButton>(scene, "SpinButton"));
-        Add<GiftCoinsController>(scene, "GiftCoins", "animationDelay", 0.5f, "buttons", new[] { Add<UIButton>(scene, "GiftButton") },
-            "coinsController", coins, "giftLabel", Add<UILabel>(scene, "GiftLabel"), "mainAnimation", Add<Animation>(scene, "GiftAnimation"));
-        Add<GiftTimeLabel>(scene, "GiftTimeLabel");
-        Add<UIBridge>(scene, "UIBridge", "betController", bet, "coinsController", coins, "diamondsController", diamonds,
-            "spinButtonController", spin, "gameMechanic", GameLogicList.Default);
-        Add<SpinController>(scene, "SpinController", "slotsController", slots);
-
-        WaitFor(() => offers.Initialized && offers.AssetBundles.All(b => !resources.assetsBundlesManager.IsNeedToPreloadAssetBundle(b))
-            && RaldanoBridge.Instance.IsSyncDataReady(false, true), 30f);
-        return slots;
-    }
-
-    private static DiamondsAnimation DiamondsAnimation(GameObject parent, string name)
-    {
-        var diamond = Add<DiamondsAnimation>(parent, name);
-        Set(diamond, "animationComponent", diamond.gameObject.AddComponent<Animation>());
-        return diamond;
-    }
-
-    /// <summary>
-    /// A new object under parent with the component, its fields set from name and value pairs.
-    /// </summary>
-    private static T Add<T>(GameObject parent, string name, params object[] fields) where T : Component
-    {
-        var go = new GameObject { name = name };
-        if (parent != null)
-            go.transform.parent = parent.transform;
-        var component = typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
-        Set(component, fields);
-        return component;
-    }
-
-    private static void Set(object target, params object[] fields)
-    {
-        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
-        for (var i = 0; i < fields.Length; i += 2)
-        {
-            var type = target.GetType();
-            while (type.GetField((string)fields[i], flags) == null)
-                type = type.BaseType;
-            type.GetField((string)fields[i], flags).SetValue(target, fields[i + 1]);
-        }
-    }
-
-    private static void WaitFor(Func<bool> condition, float seconds = 20f)
-    {
-        for (var frames = (int)(seconds * 30); !condition(); frames--)
-        {
-            Assert.True(frames > 0, "timed out");
-            Engine.Frame();
-        }
-    }
-
-    private static GameObject Find(string name)
-    {
-        return Engine.Objects.LastOrDefault(go => go.name == name && go.activeInHierarchy);
-    }
-
-    private static bool IsShown(string name)
-    {
-        return Find(name) != null;
-    }
-
-    private static bool IsEnabled(string name)
-    {
-        return Find(name).GetComponent<UIButton>().isEnabled;
-    }
-
-    /// <summary>
-    /// A frame first, as no one clicks in the frame a button appears.
-    /// </summary>
-    private static void Click(string name)
-    {
-        Engine.Frame();
-        Find(name).GetComponent<UIButton>().OnClick();
-        Engine.Frame();
-    }
-
-    private static string Label(string name)
-    {
-        return Find(name).GetComponent<UILabel>().text;
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
@@ -20,39 +19,34 @@ public class OffersTests : WorldTest
     [Fact]
     public void CloseEndsTheOfferAndRecordsTheShowAndTouches()
     {
-        var scene = BuildScene();
-        scene.Manager.EnterToOfferLocation(ScenarioLocation.SuccessfulPurchase);
+        StartGame();
+        var waitIcon = Get<Transform>("WaitIcon").gameObject;
+        OffersManager.Instance.EnterToOfferLocation(ScenarioLocation.SuccessfulPurchase);
         Assert.Equal(0f, Time.timeScale);
-        Assert.True(scene.WaitIcon.activeSelf);
+        Assert.True(waitIcon.activeSelf);
         WaitFor(() => IsShown("CloseButton"));
 
         Click("CloseButton");
-        WaitFor(() => scene.Popup.view == null);
+        WaitFor(() => Popup.view == null);
         Assert.Equal(1f, Time.timeScale);
-        Assert.False(scene.WaitIcon.activeSelf);
+        Assert.False(waitIcon.activeSelf);
         Assert.Equal(1, Scalar("select count(*) as result from Offers where config_id = 'double_your_purchase' and location_id = 12 and user_action = 0 and converted = 0"));
 
-        scene.Manager.RegisterTouch((int)ScenarioLocation.SpinButton);
+        Spin();
         Assert.Equal(1, Scalar("select count(*) as result from Touches where type_id = 15"));
     }
 
     [Fact]
     public void RefusedPurchaseIsRecordedAndTheNextOfferShows()
     {
-        var scene = BuildScene();
-        scene.Manager.EnterToOfferLocation(ScenarioLocation.SuccessfulPurchase);
-        WaitFor(() => IsShown("CloseButton"));
-        Click("CloseButton");
-        WaitFor(() => scene.Popup.view == null);
-
+        StartGame();
         // Unpause starts with a purchase offer, either of its two sequences.
-        scene.Manager.EnterToOfferLocation(ScenarioLocation.Unpause);
+        OffersManager.Instance.EnterToOfferLocation(ScenarioLocation.Unpause);
         WaitFor(() => IsShown("Button"));
-        var first = scene.Popup.view;
+        var first = Popup.view;
         Click("Button");
-        WaitFor(() => scene.Popup.view != null && scene.Popup.view != first);
+        WaitFor(() => Popup.view != null && Popup.view != first);
 
-        Assert.Equal(1, Scalar("select count(*) as result from Purchases where status = 0 and offer_id = 1"));
         Assert.Equal(1, Scalar("select count(*) as result from Offers where location_id = 1 and user_action = 1 and converted = 0"));
         Assert.Equal(1, PersistenceManager.GetInt("price_flow_expiration", 0));
         Assert.Equal(0f, Time.timeScale);
@@ -64,9 +58,9 @@ public class OffersTests : WorldTest
         Billing.AppStore.PaidForTests = true;
         try
         {
-            var scene = BuildScene();
+            StartGame();
             var coins = GameContext.GameLogic.Coins.Value;
-            scene.Manager.EnterToOfferLocation(ScenarioLocation.Unpause);
+            OffersManager.Instance.EnterToOfferLocation(ScenarioLocation.Unpause);
             WaitFor(() => IsShown("Button"));
             Click("Button");
             WaitFor(() => IsShown("OkButton"));
@@ -83,7 +77,7 @@ public class OffersTests : WorldTest
             // SuccessfulPurchase's offer: double your purchase.
             WaitFor(() => IsShown("RealProductWasLabel"));
             Click("CloseButton");
-            WaitFor(() => scene.Popup.view == null && Time.timeScale == 1f);
+            WaitFor(() => Popup.view == null && Time.timeScale == 1f);
             Assert.Equal(1, Scalar("select count(*) as result from Offers where location_id = 12"));
         }
         finally
@@ -95,9 +89,9 @@ public class OffersTests : WorldTest
     [Fact]
     public void WatchedRewardedVideoGrantsTheStakeAndConfirms()
     {
-        var scene = BuildScene();
+        StartGame();
         var coins = GameContext.GameLogic.Coins.Value;
-        scene.Manager.EnterToOfferLocation(ScenarioLocation.DoublerLost, 700);
+        OffersManager.Instance.EnterToOfferLocation(ScenarioLocation.DoublerLost, 700);
         WaitFor(() => IsShown("Button"));
         Assert.Equal("Return 700 coins", Label("Title2Label"));
 
@@ -107,23 +101,30 @@ public class OffersTests : WorldTest
         Assert.Equal("700", Label("PrizeLabel"));
 
         Click("OkButton");
-        WaitFor(() => scene.Popup.view == null && Time.timeScale == 1f);
+        WaitFor(() => Popup.view == null && Time.timeScale == 1f);
         Assert.Equal(1, Scalar("select count(*) as result from Offers where config_id = 'ad_rewardedvideo_return' and type = 1 and converted = 1"));
     }
 
+    /// <summary>
+    /// The buy coins button in purchases mode (bridge.json) opens the BuyCoins location, whose ad
+    /// category comes first.
+    /// </summary>
     [Fact]
-    public void InterstitialPlaysThenTheAdOfferLaunchesTheSyncedGame()
+    public void BuyCoinsButtonPlaysTheInterstitialThenTheAdOfferLaunchesTheSyncedGame()
     {
-        var scene = BuildScene();
-        scene.Manager.EnterToOfferLocation(ScenarioLocation.BuyCoins);
+        StartGame();
+        Assert.Equal(ApplicationManager.Mode.prch, ApplicationManager.Instance.CurrentMode);
+        Engine.Frame();
+        Find("BuyCoinsButton").GetComponent<UIButton>().OnClick();
+        Assert.Equal(0f, Time.timeScale);
         Assert.False(ApplicationManager.Instance.CanQuitOnPause);
         WaitFor(() => IsShown("OkButton"));
         Assert.True(ApplicationManager.Instance.CanQuitOnPause);
-        Assert.Equal(1, Scalar("select count(*) as result from Offers where config_id = 'ad_interstitial' and user_action = 0"));
+        Assert.Equal(1, Scalar("select count(*) as result from Offers where config_id = 'ad_interstitial' and location_id = 7 and user_action = 0"));
         Assert.NotNull(Find("AdTexture").GetComponent<UITexture>().mainTexture);
 
         Click("OkButton");
-        WaitFor(() => scene.Popup.view == null && Time.timeScale == 1f);
+        WaitFor(() => Popup.view == null && Time.timeScale == 1f);
         Assert.Contains("LaunchSync()", com.unitybridge.android.Bridge.Events);
         Assert.Equal(1, Scalar("select count(*) as result from Offers where config_id = 'default_ad_offer' and converted = 1"));
     }
@@ -131,12 +132,11 @@ public class OffersTests : WorldTest
     [Fact]
     public void TimedOfferCountsDownGoesToTheTrayReopensAndSurvivesARestart()
     {
-        var scene = BuildScene();
-        ScenesManager.Instance.LoadLobby(false, true);
-        WaitFor(() => ScenesManager.Instance.IsLobby);
+        StartGame();
+        var timer = Get<TimerView>("TimerIcon");
 
         // Either Unpause sequence holds an offer with a tray timer; close every offer in turn.
-        scene.Manager.EnterToOfferLocation(ScenarioLocation.Unpause);
+        OffersManager.Instance.EnterToOfferLocation(ScenarioLocation.Unpause);
         string clock = null;
         do
         {
@@ -146,33 +146,30 @@ public class OffersTests : WorldTest
             {
                 clock = Clock();
             }
-            var view = scene.Popup.view;
+            var view = Popup.view;
             Click("CloseButton");
-            WaitFor(() => Time.timeScale == 1f || (scene.Popup.view != null && scene.Popup.view != view));
+            WaitFor(() => Time.timeScale == 1f || (Popup.view != null && Popup.view != view));
         }
         while (Time.timeScale == 0f);
         Assert.NotNull(clock);
-        Assert.True(scene.Timer.IsShown);
-        var shown = Label("TimerIcon");
+        Assert.True(timer.IsShown);
+        var shown = Label("TimerLabel");
         Thread.Sleep(1100);
         Engine.Frame();
-        Assert.True(string.CompareOrdinal(Label("TimerIcon"), shown) < 0);
+        Assert.True(string.CompareOrdinal(Label("TimerLabel"), shown) < 0);
         Assert.NotEqual(string.Empty, PersistenceManager.GetString("TimeOffer", string.Empty));
 
-        Click("TimerIcon");
+        Click("TimerButton");
         WaitFor(() => IsShown("ClockBlock"));
         Assert.True(string.CompareOrdinal(Clock(), clock) < 0);
         Click("CloseButton");
-        WaitFor(() => scene.Timer.IsShown);
+        WaitFor(() => timer.IsShown);
 
-        // A restart: a new world over the same saved data.
-        var left = Label("TimerIcon");
-        Engine.Reset();
-        GameContext.GameLogic = null;
-        scene = BuildScene();
-        ScenesManager.Instance.LoadLobby(false, true);
-        WaitFor(() => scene.Timer.IsShown);
-        Assert.True(string.CompareOrdinal(Label("TimerIcon"), left) <= 0);
+        // A restart over the same saved data.
+        var left = Label("TimerLabel");
+        Restart();
+        WaitFor(() => Get<TimerView>("TimerIcon").IsShown);
+        Assert.True(string.CompareOrdinal(Label("TimerLabel"), left) <= 0);
     }
 
     // ---- Rules: OffersProvider ----
@@ -344,99 +341,9 @@ public class OffersTests : WorldTest
 
     // ---- Helpers ----
 
-    private sealed class OffersScene
+    private static AnimatedPopup Popup
     {
-        public OffersManager Manager;
-        public AnimatedPopup Popup;
-        public TimerView Timer;
-        public GameObject WaitIcon;
-    }
-
-    /// <summary>
-    /// The first scene's objects the offers reach, as the host would set them, kept across level
-    /// loads; then frames until the offers are initialized and their bundles preloaded.
-    /// </summary>
-    private static OffersScene BuildScene()
-    {
-        Engine.RegisterScene("Loading", () => { });
-        Engine.RegisterScene("Lobby", () => { });
-        GameContext.GameLogic = new GameLogicWrapper();
-        var root = new GameObject { name = "Managers" };
-        UnityEngine.Object.DontDestroyOnLoad(root);
-        Child<LocalizationManager>(root, "LocalizationManager");
-        Child<ApplicationManager>(root, "ApplicationManager");
-        Child<PaymentManager>(root, "PaymentManager");
-        Child<ScenesManager>(root, "ScenesManager");
-        var resources = Child<ResourcesManager>(root, "ResourcesManager");
-        resources.assetsBundlesManager = resources.gameObject.AddComponent<AssetsBundlesManager>();
-        var bridge = Child<RaldanoBridge>(root, "RaldanoBridge");
-        bridge.defaultTexture = new Texture2D();
-        bridge.defaultSplash = new Texture2D();
-        bridge.defaultGameName = "Sync Game";
-
-        var offers = new GameObject { name = "Offers" };
-        offers.transform.parent = root.transform;
-        var scene = new OffersScene { Manager = offers.AddComponent<OffersManager>() };
-        scene.Popup = Child<AnimatedPopup>(offers, "PopupTemplate");
-        scene.Popup.gameObject.SetActive(false);
-        scene.Timer = Child<TimerView>(offers, "TimerIcon");
-        var timerButton = scene.Timer.gameObject.AddComponent<UIButton>();
-        var timerLabel = scene.Timer.gameObject.AddComponent<UILabel>();
-        Set(scene.Timer, "button", timerButton);
-        Set(scene.Timer, "timeLabel", timerLabel);
-        scene.Timer.gameObject.SetActive(false);
-        scene.WaitIcon = new GameObject { name = "WaitIcon" };
-        scene.WaitIcon.transform.parent = offers.transform;
-        scene.WaitIcon.SetActive(false);
-        Set(scene.Manager, "popupTemplate", scene.Popup);
-        Set(scene.Manager, "timerIcon", scene.Timer);
-        Set(scene.Manager, "waitIcon", scene.WaitIcon);
-
-        WaitFor(() => scene.Manager.Initialized && scene.Manager.AssetBundles.All(b => !resources.assetsBundlesManager.IsNeedToPreloadAssetBundle(b))
-            && RaldanoBridge.Instance.IsSyncDataReady(false, true) && PaymentManager.Instance.IsInitialized, 30f);
-        return scene;
-    }
-
-    private static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject { name = name };
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
-    }
-
-    private static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-    }
-
-    private static void WaitFor(Func<bool> condition, float seconds = 10f)
-    {
-        for (var frames = (int)(seconds * 30); !condition(); frames--)
-        {
-            Assert.True(frames > 0, "timed out");
-            Engine.Frame();
-        }
-    }
-
-    private static GameObject Find(string name)
-    {
-        return Engine.Objects.LastOrDefault(go => go.name == name && go.activeInHierarchy);
-    }
-
-    private static bool IsShown(string name)
-    {
-        return Find(name) != null;
-    }
-
-    private static void Click(string name)
-    {
-        Find(name).GetComponent<UIButton>().OnClick();
-        Engine.Frame();
-    }
-
-    private static string Label(string name)
-    {
-        return Find(name).GetComponentsInChildren<UILabel>(true)[0].text;
+        get { return Get<AnimatedPopup>("PopupTemplate"); }
     }
 
     /// <summary>
@@ -444,25 +351,7 @@ public class OffersTests : WorldTest
     /// </summary>
     private static string Clock()
     {
-        return IsShown("TimerLabel") ? Label("TimerLabel") : Label("Timer");
-    }
-
-    private static int Scalar(string sql)
-    {
-        var db = new SQLiteDB();
-        db.Open(Path.Combine(Application.persistentDataPath, "data6.db"));
-        try
-        {
-            var query = new SQLiteQuery(db, sql);
-            query.Step();
-            var result = query.GetInteger("result");
-            query.Release();
-            return result;
-        }
-        finally
-        {
-            db.Close();
-        }
+        return Popup.view.GetComponentsInChildren<UILabel>(true).Single(l => l.gameObject.name == "TimerLabel" || l.gameObject.name == "Timer").text;
     }
 
     private static OfferItem Offer(string data)

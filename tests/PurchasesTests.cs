@@ -10,29 +10,14 @@ using Xunit;
 /// <summary>
 /// Purchases through PaymentManager and the store stand-ins, Facebook connect and invite, the debug mail.
 /// </summary>
-public class PurchasesTests : WorldTest, IDisposable
+public class PurchasesTests : WorldTest
 {
-    public PurchasesTests()
-    {
-        Bridge.Events.Clear();
-        GameContext.GameLogic = new GameLogicWrapper();
-        new GameObject { name = "ApplicationManager" }.AddComponent<ApplicationManager>();
-    }
-
-    public new void Dispose()
-    {
-        AppStore.PaidForTests = false;
-        Configuration.Instance.androidPlatform = AndroidPlatform.Google;
-        base.Dispose();
-    }
-
     [Theory]
     [InlineData(AndroidPlatform.Google)]
     [InlineData(AndroidPlatform.Amazon)]
     public void RefusedPurchaseComesBackAsPurchaseError(AndroidPlatform platform)
     {
         var payments = StartPayments(platform);
-        Assert.True(payments.IsInitialized);
         Assert.Equal("$0.99", payments.GetProductPriceById("dozer_coins_1"));
         PurchaseErrorArgs error = null;
         payments.PurchaseError += (sender, e) => error = e;
@@ -49,9 +34,12 @@ public class PurchasesTests : WorldTest, IDisposable
     }
 
     [Theory]
-    [InlineData(AndroidPlatform.Google)]
-    [InlineData(AndroidPlatform.Amazon)]
-    public void PaidPurchaseSucceedsWithItsCoins(AndroidPlatform platform)
+    [InlineData(AndroidPlatform.Google, "dozer_coins_1", 25)]
+    [InlineData(AndroidPlatform.Amazon, "dozer_coins_1", 25)]
+    [InlineData(AndroidPlatform.Google, "dozer_coins_4", 400)]
+    [InlineData(AndroidPlatform.Google, "fruit_time_3", 3)]
+    [InlineData(AndroidPlatform.Google, "regular_tier_3", 0)]
+    public void PaidPurchaseByKeySucceedsWithItsCoins(AndroidPlatform platform, string key, int coins)
     {
         var payments = StartPayments(platform);
         AppStore.PaidForTests = true;
@@ -59,47 +47,29 @@ public class PurchasesTests : WorldTest, IDisposable
         payments.PurchaseSucceeded += (sender, e) => paid = e;
         payments.PurchaseError += (sender, e) => Assert.Fail("refused");
 
-        payments.PurchaseByKey("dozer_coins_1");
+        payments.PurchaseByKey(key);
         Engine.Run(0.1f);
 
-        Assert.Equal("dozer_coins_1", paid.ProductId);
-        Assert.Equal(25, paid.Coins);
+        Assert.Equal(key, paid.ProductId);
+        Assert.Equal(coins, paid.Coins);
         Assert.True(ApplicationManager.Instance.CanQuitOnPause);
         Assert.Equal(1, PersistenceManager.GetInt("PurchaseCount", 0));
-        Assert.Contains("SendAF_Event(buy_coins_slot_purchase_day_1_count_1, 0.99)", Bridge.Events);
     }
 
     [Fact]
     public void UnreachableStoreStaysUninitializedAndReportsIt()
     {
         Application.internetReachability = NetworkReachability.NotReachable;
-        var payments = StartPayments(AndroidPlatform.Google);
+        Launch();
+        Engine.Run(1f);
 
-        Assert.False(payments.IsInitialized);
-        Assert.Equal(string.Empty, payments.GetProductPriceById("dozer_coins_1"));
+        Assert.False(PaymentManager.Instance.IsInitialized);
+        Assert.Equal(string.Empty, PaymentManager.Instance.GetProductPriceById("dozer_coins_1"));
         Assert.Contains("SendEvent(Error during payment manager initialization, 104)", Bridge.Events);
     }
 
     [Theory]
-    [InlineData("dozer_coins_2", 75)]
-    [InlineData("dozer_coins_4", 400)]
-    [InlineData("fruit_time_3", 3)]
-    [InlineData("regular_tier_3", 0)]
-    public void KeyBuysItsSkuForItsCoins(string key, int coins)
-    {
-        var payments = StartPayments(AndroidPlatform.Google);
-        AppStore.PaidForTests = true;
-        PurchaseArgs paid = null;
-        payments.PurchaseSucceeded += (sender, e) => paid = e;
-
-        payments.PurchaseByKey(key);
-        Engine.Run(0.1f);
-
-        Assert.Equal(key, paid.ProductId);
-        Assert.Equal(coins, paid.Coins);
-    }
-
-    [Theory]
+    [InlineData(PurchaseSource.SlotPurchase, "dozer_coins_1", "buy_coins_slot_purchase_day_1_count_5, 0.99")]
     [InlineData(PurchaseSource.Dozer, "dozer_coins_2", "buy_dozer_coins_purchase_day_1_count_5, 1.99")]
     [InlineData(PurchaseSource.Fruit, "fruit_time_3", "buy_fruit_time_purchase_day_1_count_5, 5.99")]
     [InlineData(PurchaseSource.LobbyPurchase, "regular_tier_2", "buy_coins_lobby_purchase_day_1_count_5, $1.99")]
@@ -121,7 +91,8 @@ public class PurchasesTests : WorldTest, IDisposable
     [Fact]
     public void ConnectOfferGivesTheSignInPrizeOnce()
     {
-        var facebook = StartFacebook();
+        StartGame();
+        var facebook = FacebookManager.Instance;
         var coins = GameContext.GameLogic.Coins.Value;
         var prize = 3 * GameContext.GameLogic.Bet.MaxBet;
 
@@ -139,7 +110,8 @@ public class PurchasesTests : WorldTest, IDisposable
     public void ReturningUserSignsInWithoutPrize()
     {
         PersistenceManager.SetInt("WasFacebookLoggedIn", 1);
-        var facebook = StartFacebook();
+        StartGame();
+        var facebook = FacebookManager.Instance;
         var prizes = new List<long>();
         facebook.RequestFinished += prizes.Add;
 
@@ -153,45 +125,41 @@ public class PurchasesTests : WorldTest, IDisposable
     [Fact]
     public void InviteGivesTheSignInPrizeAndOnePerFriendThenWaits20Minutes()
     {
-        var facebook = StartFacebook();
-        var popups = PopupsManager.Instance.facebookPopups;
+        StartGame();
+        var facebook = FacebookManager.Instance;
         var maxBet = GameContext.GameLogic.Bet.MaxBet;
         var prizes = new List<long>();
         facebook.RequestFinished += prizes.Add;
 
         facebook.Invite("start");
-        Engine.Frame();
-        Assert.True(popups.invitesOfferPopup.IsShowing);
-        Assert.Equal("FREE COINS", Child<UILabel>(popups.invitesOfferPopup, "Text").text);
-        Child<UIButton>(popups.invitesOfferPopup, "Accept").OnClick();
+        Assert.Equal("FREE COINS", Label("InvitesOfferPopupTextLabel"));
+        Click("InvitesOfferPopupAcceptButton");
         Engine.Run(0.2f);
 
-        Assert.False(popups.invitesOfferPopup.IsShowing);
-        Assert.True(popups.invitesConfirmationPopup.IsShowing);
-        Assert.Equal("1 FRIENDS INVITED", Child<UILabel>(popups.invitesConfirmationPopup, "Text").text);
+        Assert.False(IsShown("InvitesOfferPopup"));
+        Assert.Equal("1 FRIENDS INVITED", Label("InvitesConfirmationTextLabel"));
         Assert.Empty(prizes);
-        Child<UIButton>(popups.invitesConfirmationPopup, "Ok").OnClick();
+        Click("InvitesConfirmationOkButton");
         Assert.Equal(new[] { 20 * maxBet + 5 * maxBet }, prizes);
         Assert.Contains("SendEvent(invite_start, 1)", Bridge.Events);
 
         // The friend invited within the last 20 minutes keeps the offer from showing.
         facebook.Invite("start");
         Engine.Frame();
-        Assert.False(popups.invitesOfferPopup.IsShowing);
+        Assert.False(IsShown("InvitesOfferPopup"));
         Assert.Equal(new[] { 25 * maxBet, 0 }, prizes);
     }
 
     [Fact]
     public void ClosedInviteOfferGivesNothing()
     {
-        var facebook = StartFacebook();
-        var popups = PopupsManager.Instance.facebookPopups;
+        StartGame();
+        var facebook = FacebookManager.Instance;
         var prizes = new List<long>();
         facebook.RequestFinished += prizes.Add;
 
         facebook.Invite("dozer");
-        Engine.Frame();
-        Child<UIButton>(popups.invitesOfferPopupDozer, "Close").OnClick();
+        Click("InvitesOfferPopupDozerCloseButton");
 
         Assert.Equal(new long[] { 0 }, prizes);
         Assert.False(facebook.Connected);
@@ -218,21 +186,16 @@ public class PurchasesTests : WorldTest, IDisposable
     [Fact]
     public void DebugMailHandsTheMessageAndTheLogToTheMailClient()
     {
-        var debug = new GameObject { name = "DebugMail" };
-        var controller = debug.AddComponent<DebugMailController>();
-        var view = new GameObject { name = "View" };
-        var mail = debug.AddComponent<UIInput>();
-        var message = new GameObject { name = "Message" }.AddComponent<UIInput>();
-        Set(controller, "mail", mail);
-        Set(controller, "message", message);
-        Set(controller, "view", view);
-        mail.value = "dev@example.com";
-        message.value = "Reels stuck & no coins\n";
+        StartGame();
+        var controller = Get<DebugMailController>("DebugMail");
+        controller.Show();
+        Find("MailInput").GetComponent<UIInput>().value = "dev@example.com";
+        Find("MessageInput").GetComponent<UIInput>().value = "Reels stuck & no coins\n";
         Logger.Log("marker line", "TEST");
 
         controller.Send();
 
-        Assert.False(view.activeSelf);
+        Assert.False(IsShown("DebugMailView"));
         var url = Assert.Single(Engine.OpenedUrls);
         const string head = "mailto:dev@example.com?subject=Log&body=";
         Assert.StartsWith(head, url);
@@ -241,68 +204,37 @@ public class PurchasesTests : WorldTest, IDisposable
         Assert.Contains("[LOG] TEST: marker line", body);
     }
 
-    private static PaymentManager StartPayments(AndroidPlatform platform)
+    /// <summary>
+    /// The start with the store of that platform; the platform goes back to Google afterwards.
+    /// </summary>
+    private PaymentManager StartPayments(AndroidPlatform platform)
     {
         Configuration.Instance.androidPlatform = platform;
-        var payments = new GameObject { name = "PaymentManager" }.AddComponent<PaymentManager>();
-        Engine.Run(0.1f);
-        return payments;
+        restorePlatform = true;
+        StartGame();
+        return PaymentManager.Instance;
+    }
+
+    private bool restorePlatform;
+
+    public override void Dispose()
+    {
+        AppStore.PaidForTests = false;
+        if (restorePlatform)
+            Configuration.Instance.androidPlatform = AndroidPlatform.Google;
+        base.Dispose();
     }
 
     /// <summary>
-    /// The first scene's part for Facebook: the popups and FacebookManager, started.
-    /// </summary>
-    private static FacebookManager StartFacebook()
-    {
-        var popups = new GameObject { name = "PopupsManager" }.AddComponent<PopupsManager>();
-        popups.facebookPopups = new PopupsManager.FacebookPopups
-        {
-            invitesOfferPopup = OfferPopup("InvitesOfferPopup"),
-            invitesOfferPopupDozer = OfferPopup("InvitesOfferPopupDozer"),
-            invitesConfirmationPopup = Popup<PurchaseConfirmationPopup>("InvitesConfirmationPopup", "Ok"),
-        };
-        var facebook = new GameObject { name = "FacebookManager" }.AddComponent<FacebookManager>();
-        Engine.Run(0.1f);
-        return facebook;
-    }
-
-    private static OfferPopup OfferPopup(string name)
-    {
-        return Popup<OfferPopup>(name, "Accept", "Close");
-    }
-
-    private static T Popup<T>(string name, params string[] buttons) where T : Popup
-    {
-        var popup = new GameObject { name = name }.AddComponent<T>();
-        Set(popup, "prizeLabel", Child<UILabel>(popup, "Prize", true));
-        Set(popup, "textLabel", Child<UILabel>(popup, "Text", true));
-        foreach (var button in buttons)
-            Set(popup, button.ToLowerInvariant() + "Button", Child<UIButton>(popup, button, true));
-        popup.gameObject.SetActive(false);
-        return popup;
-    }
-
-    private static T Child<T>(Component parent, string name, bool create = false) where T : Component
-    {
-        if (create)
-        {
-            var go = new GameObject { name = name };
-            go.transform.parent = parent.transform;
-            return go.AddComponent<T>();
-        }
-        return parent.GetComponentsInChildren<T>(true).Single(c => c.gameObject.name == name);
-    }
-
-    /// <summary>
-    /// Clicks the connect button of a FacebookConnectAction (3 x max bet) and returns its conversion.
+    /// Clicks the connect button of a FacebookConnectAction (3 x max bet) and returns its conversion;
+    /// the view is the test's own, as no offer of the configuration has the action.
     /// </summary>
     private static int ConnectThroughOffer()
     {
         var popup = new GameObject { name = "ConnectOffer" };
-        var button = Child<UIButton>(popup.transform, "Button", true);
-        var label = Child<UILabel>(popup.transform, "PrizeLabel", true);
+        var button = Example.Scenes.Add<UIButton>(popup, "Button");
         button.gameObject.AddComponent<UIElement>().id = "Button";
-        label.gameObject.AddComponent<UIElement>().id = "PrizeLabel";
+        Example.Scenes.Add<UIElement>(popup, "PrizeLabel", "id", "PrizeLabel").gameObject.AddComponent<UILabel>();
         var data = new ActionData
         {
             name = "FacebookConnect",
@@ -317,11 +249,5 @@ public class PurchasesTests : WorldTest, IDisposable
         Engine.Run(0.2f);
         action.Dispose();
         return converted;
-    }
-
-    private static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
-            | System.Reflection.BindingFlags.Public).SetValue(target, value);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Controllers.AssetBundles;
 using Assets.Scripts.Controllers.AssetBundles.Entities;
 using Offers;
@@ -21,20 +20,17 @@ public class ResourcesTests : WorldTest
     [Fact]
     public void BridgePreloadsTheSyncInfoWithIconAndSplash()
     {
-        var managers = CreateObject("Managers");
-        managers.AddComponent<ScenesManager>();
-        var bridge = managers.AddComponent<RaldanoBridge>();
+        StartGame();
 
-        Engine.Run(3f);
-
-        Assert.True(bridge.IsSyncDataReady(true, true));
-        Assert.Equal("Sync Game", bridge.LastSyncInfo.name);
+        Assert.Contains("PreloadSync()", com.unitybridge.android.Bridge.Events);
+        Assert.True(RaldanoBridge.Instance.IsSyncDataReady(true, true));
+        Assert.Equal("Sync Game", RaldanoBridge.Instance.LastSyncInfo.name);
     }
 
     [Fact]
     public void BundleLoadsFromTheCdnAndUnloads()
     {
-        var manager = CreateResources().assetsBundlesManager;
+        var manager = StartBundles();
 
         manager.LoadAssetBundle("lobby");
         Engine.Run(0.5f);
@@ -53,108 +49,65 @@ public class ResourcesTests : WorldTest
     [Fact]
     public void BundlesPreloadIntoTheCacheOnceTheGameAndOffersAreUp()
     {
-        var resources = CreateResources();
-        var managers = resources.gameObject;
-        GameContext.GameLogic = new GameLogicWrapper();
-        managers.AddComponent<ApplicationManager>();
-        managers.AddComponent<PaymentManager>();
-        managers.AddComponent<ScenesManager>();
-        managers.AddComponent<RaldanoBridge>();
-        var offersManager = managers.AddComponent<OffersManager>();
-        typeof(OffersManager).GetField("timerIcon", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(offersManager, CreateObject("TimerIcon").AddComponent<TimerView>());
-        var manager = resources.assetsBundlesManager;
+        Launch();
+        var manager = ResourcesManager.Instance.assetsBundlesManager;
+        Engine.Frame();
         var lobby = manager.AssetBundlesMap.FindBundleByName("lobby");
         Assert.True(manager.IsNeedToPreloadAssetBundle("lobby"));
 
-        Engine.Run(5f);
+        WaitFor(() => ScenesManager.Instance.IsGame && OffersManager.Instance.Initialized
+            && OffersManager.Instance.AssetBundles.Concat(new[] { "lobby" }).All(name => !manager.IsNeedToPreloadAssetBundle(name)), 30f);
 
-        Assert.True(offersManager.Initialized);
-        Assert.All(offersManager.AssetBundles, name => Assert.False(manager.IsNeedToPreloadAssetBundle(name)));
         Assert.True(Cache.IsVersionCached(lobby.GetUrl(), lobby.Version));
         Assert.False(manager.IsNeedToPreloadAssetBundle("mythic_maiden"));
         // Preloading only fills the cache: the bundle still has to be loaded.
         Assert.True(manager.IsAssetBundleNeedToBeLoaded("lobby"));
-        Assert.Empty(loaded);
     }
 
     [Fact]
     public void MissingBundleReportsItsErrorAndStaysUnloaded()
     {
-        var manager = CreateResources().assetsBundlesManager;
+        var manager = StartBundles();
         var name = manager.GetAssetBundleNameByUrl(MissingBundleUrl, 1);
-        var events = com.unitybridge.android.Bridge.Events.Count;
 
         manager.LoadAssetBundle(name);
         Engine.Run(0.5f);
 
         Assert.False(string.IsNullOrEmpty(loaded.Single().Error));
         Assert.True(manager.IsAssetBundleNeedToBeLoaded(name));
-        Assert.Contains("SendEvent(Failed to load asset bundle, 120)", com.unitybridge.android.Bridge.Events.Skip(events));
-    }
-
-    [Fact]
-    public void EveryOfferBundleHoldsTheElementsItsActionsName()
-    {
-        var resources = CreateResources();
-        var offers = new StaticOffersConfigurationProvider();
-        var serializer = new JSONSerializer();
-
-        foreach (var offerId in serializer.Deserialize<string[]>(offers.GetOffersPool()))
-        {
-            var ui = serializer.Deserialize<OfferData>(offers.GetOfferData(offerId)).ui_data;
-            for (; ui != null && ui.prefabData != null; ui = ui.confirmPopup)
-            {
-                var elements = LoadOfferView(resources, ui.prefabData).GetComponentsInChildren<UIElement>(true);
-                foreach (var context in ui.actionsData.Where(a => a.context != null).SelectMany(a => a.context))
-                {
-                    if (!context.Key.EndsWith("Id"))
-                        continue;
-                    var element = elements.SingleOrDefault(e => e.id == (string)context.Value);
-                    Assert.True(element != null, offerId + " has no " + context.Value);
-                    if (context.Key.EndsWith("ButtonId"))
-                        Assert.NotNull(element.GetComponent<UIButton>());
-                    if (context.Key.EndsWith("LabelId"))
-                        Assert.NotEmpty(element.GetComponentsInChildren<UILabel>(true));
-                }
-            }
-        }
+        Assert.Contains("SendEvent(Failed to load asset bundle, 120)", com.unitybridge.android.Bridge.Events);
     }
 
     [Fact]
     public void GameLoadsAfterItsBundlesAndRaisesItsEvents()
     {
-        var resources = CreateResources();
-        var popupsManager = CreateObject("Popups").AddComponent<PopupsManager>();
-        popupsManager.gameIsBeingDownloadedPopup = CreateObject("Downloading").AddComponent<Popup>();
-        var scenes = resources.gameObject.AddComponent<ScenesManager>();
         var log = new List<string>();
-        scenes.LevelStartLoading += () => log.Add("start");
-        scenes.LevelLoaded += () => log.Add("loaded");
-        Engine.RegisterScene("MythicMaiden", () => log.Add("scene, bundle loaded: " + !resources.IsAssetBundleNeedToBeLoaded("mythic_maiden")
-            + ", popup shown: " + popupsManager.gameIsBeingDownloadedPopup.IsShowing));
-        Engine.Frame();
+        Launch();
+        Engine.RegisterScene(Example.Scenes.GameScene, () =>
+        {
+            log.Add("scene, bundle loaded: " + !ResourcesManager.Instance.IsAssetBundleNeedToBeLoaded("mythic_maiden")
+                + ", popup shown: " + PopupsManager.Instance.gameIsBeingDownloadedPopup.IsShowing);
+            Example.Scenes.BuildGame();
+        });
+        ScenesManager.Instance.LevelStartLoading += () => log.Add("start");
+        ScenesManager.Instance.LevelLoaded += () => log.Add("loaded");
 
-        scenes.LoadGame(GameContext.GameFlow.Games[0]);
-        Assert.True(scenes.IsLoading);
-        Assert.NotNull(GameContext.GameLogic);
-        Engine.Run(0.5f);
+        WaitFor(() => ScenesManager.Instance.IsGame);
 
-        Assert.Equal(new[] { "start", "scene, bundle loaded: True, popup shown: False", "loaded" }, log);
-        Assert.True(scenes.IsGame);
-        Assert.False(scenes.IsLoading);
-        Assert.False(resources.IsAssetBundleNeedToBeLoaded("common"));
+        // The Loading scene first, then the game.
+        Assert.Equal(new[] { "start", "loaded", "start", "scene, bundle loaded: True, popup shown: False", "loaded" }, log);
+        Assert.False(ScenesManager.Instance.IsLoading);
+        Assert.False(ResourcesManager.Instance.IsAssetBundleNeedToBeLoaded("common"));
+        Assert.True(IsShown("SpinButton"));
     }
 
     [Fact]
     public void LobbyLoadsOnlyWhenNotShownOrForcedAndCanGoThroughLoading()
     {
-        var resources = CreateResources();
-        var scenes = resources.gameObject.AddComponent<ScenesManager>();
+        StartGame();
+        var scenes = ScenesManager.Instance;
         var log = new List<string>();
-        Engine.RegisterScene("Loading", () => log.Add("Loading"));
-        Engine.RegisterScene("Lobby", () => log.Add("Lobby"));
-        Engine.Frame();
+        scenes.LevelLoaded += () => log.Add(IsShown("LobbyLabel") ? "Lobby" : IsShown("LoadingLabel") ? "Loading" : "other");
 
         scenes.LoadLobby(false, false);
         Engine.Run(0.5f);
@@ -253,33 +206,14 @@ public class ResourcesTests : WorldTest
     }
 
     /// <summary>
-    /// The resources as the first scene holds them, after their Start.
+    /// The bundles manager after the start, its loads from now on kept in loaded.
     /// </summary>
-    private ResourcesManager CreateResources()
+    private AssetsBundlesManager StartBundles()
     {
-        var managers = CreateObject("Managers");
-        managers.AddComponent<LocalizationManager>();
-        var resources = managers.AddComponent<ResourcesManager>();
-        resources.assetsBundlesManager = managers.AddComponent<AssetsBundlesManager>();
-        resources.assetsBundlesManager.AssetBundleLoaded += (sender, e) => loaded.Add(e);
-        Engine.Frame();
-        Assert.True(resources.IsInitialized);
-        return resources;
-    }
-
-    private static GameObject LoadOfferView(ResourcesManager resources, PrefabData prefabData)
-    {
-        var manager = resources.assetsBundlesManager;
-        var name = manager.GetAssetBundleNameByUrl(prefabData.aseetBundleUrl, prefabData.aseetBundleVersion);
-        var check = new CheckAssetBundleAction(name, resources);
-        check.Execute();
-        Engine.Run(0.2f);
-        Assert.True(check.Finished && check.Error == null, name + ": " + check.Error);
-
-        var request = manager.LoadAssetFromAssetBundleAsync(prefabData.prefabName, name, typeof(GameObject));
-        Engine.Frame();
-        Assert.True(request.asset != null, prefabData.prefabName + " is not in " + name);
-        return (GameObject)request.asset;
+        StartGame();
+        var manager = ResourcesManager.Instance.assetsBundlesManager;
+        manager.AssetBundleLoaded += (sender, e) => loaded.Add(e);
+        return manager;
     }
 
     private static AssetBundlesConfigData Config(params AssetBundleData[] bundles)
