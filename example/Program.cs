@@ -48,6 +48,16 @@ namespace Example
                     button.OnClick();
                     Engine.Frame();
                     return true;
+                case "type":
+                    var words = argument.Split(new[] { ' ' }, 2);
+                    var input = FindInput(words[0]);
+                    if (input == null)
+                    {
+                        Console.WriteLine("no active input " + words[0]);
+                        return false;
+                    }
+                    input.value = words.Length > 1 ? words[1] : string.Empty;
+                    return true;
                 case "wait":
                     float seconds;
                     if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
@@ -69,7 +79,7 @@ namespace Example
                     Engine.Quit();
                     return true;
                 default:
-                    Console.WriteLine("commands: click NAME, wait SECONDS, pause, resume, quit");
+                    Console.WriteLine("commands: click NAME, type NAME TEXT, wait SECONDS, pause, resume, quit");
                     return false;
             }
         }
@@ -90,8 +100,20 @@ namespace Example
             return null;
         }
 
+        public static UIInput FindInput(string name)
+        {
+            foreach (var gameObject in Engine.Objects)
+            {
+                if (gameObject.name == name && gameObject.activeInHierarchy && gameObject.GetComponent<UIInput>() != null)
+                {
+                    return gameObject.GetComponent<UIInput>();
+                }
+            }
+            return null;
+        }
+
         /// <summary>
-        /// Each active label's name and text, and each active, enabled button's name.
+        /// Each active label's and input's name and text, and each active, enabled button's name.
         /// </summary>
         public static void PrintScreen()
         {
@@ -108,6 +130,10 @@ namespace Example
                     {
                         Console.WriteLine("{0}: {1}", gameObject.name, label.text);
                     }
+                }
+                foreach (var input in gameObject.GetComponents<UIInput>())
+                {
+                    Console.WriteLine("{0}: {1}", gameObject.name, input.value);
                 }
                 foreach (var button in gameObject.GetComponents<UIButton>())
                 {

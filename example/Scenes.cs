@@ -16,6 +16,8 @@ namespace Example
         public const string LobbyScene = "Lobby";
         public const string GameScene = "MythicMaiden";
 
+        private static DebugMailController debugMail;
+
         public static void Register()
         {
             Engine.RegisterScene(LoadingScene, BuildLoading);
@@ -60,10 +62,11 @@ namespace Example
             Add<OffersManager>(root, "OffersManager", "popupTemplate", Hidden<AnimatedPopup>(root, "PopupTemplate"),
                 "timerIcon", timer, "waitIcon", Hidden<Transform>(root, "WaitIcon").gameObject);
 
-            var mail = Add<DebugMailController>(root, "DebugMail");
-            var view = Hidden<Transform>(mail.gameObject, "DebugMailView");
-            Set(mail, "mail", Add<UIInput>(view.gameObject, "MailInput"), "message", Add<UIInput>(view.gameObject, "MessageInput"),
+            debugMail = Add<DebugMailController>(root, "DebugMail");
+            var view = Hidden<Transform>(debugMail.gameObject, "DebugMailView");
+            Set(debugMail, "mail", Add<UIInput>(view.gameObject, "MailInput"), "message", Add<UIInput>(view.gameObject, "MessageInput"),
                 "view", view.gameObject);
+            EventDelegate.Set(Add<UIButton>(view.gameObject, "SendButton").onClick, debugMail.Send);
 
             Add<StartSceneController>(null, "StartSceneController");
         }
@@ -81,7 +84,8 @@ namespace Example
         }
 
         /// <summary>
-        /// The slot screen: reels, coins, diamonds, bet, spin, gift coins, buy coins and the doubler.
+        /// The slot screen: reels, coins, diamonds, bet, spin, gift coins, buy coins, the doubler, the
+        /// Facebook invite and the debug mail.
         /// </summary>
         public static void BuildGame()
         {
@@ -148,6 +152,28 @@ namespace Example
             Add<UIBridge>(scene, "UIBridge", "betController", bet, "coinsController", coins, "diamondsController", diamonds,
                 "spinButtonController", spin, "gameMechanic", GameLogic.GameLogicList.MythicMaiden);
             Add<SpinController>(scene, "SpinController", "slotsController", slots);
+
+            EventDelegate.Set(Add<UIButton>(scene, "InviteButton").onClick, Invite);
+            EventDelegate.Set(Add<UIButton>(scene, "DebugMailButton").onClick, debugMail.Show);
+        }
+
+        /// <summary>
+        /// The invite button's click: the invite, with its prize added to the balance when it ends.
+        /// </summary>
+        private static void Invite()
+        {
+            FacebookManager.Instance.RequestFinished -= AddInvitePrize;
+            FacebookManager.Instance.RequestFinished += AddInvitePrize;
+            FacebookManager.Instance.Invite("start");
+        }
+
+        private static void AddInvitePrize(long prize)
+        {
+            FacebookManager.Instance.RequestFinished -= AddInvitePrize;
+            if (prize > 0)
+            {
+                CoinsController.Instance.AddCoins(prize);
+            }
         }
 
         private static LevelPopup LevelPopup(GameObject root)
