@@ -144,8 +144,8 @@ public class CoinsController : MonoBehaviour
     private void FinishOperationAnimation(int id)
     {
         AudioManager.PlaySound("fx-coin-add");
-        // Unlike ShowAddCoinsAnimation, this does not check coinsFX for null.
-        coinsFX.Play(true);
+        if (coinsFX != null)
+            coinsFX.Play(true);
         coins.FinishOperation(id);
         UpdateView();
     }

@@ -99,7 +99,7 @@ public class Database
         {
             Open();
 
-            string offersHistoryQuery = string.Format("SELECT * FROM Offers WHERE type = 0 ORDER BY id DESC LIMIT {0} ;", numRows);
+            string offersHistoryQuery = string.Format("SELECT * FROM Offers WHERE type = {1} ORDER BY id DESC LIMIT {0} ;", numRows, type);
 
             result = new SQLiteQuery(sqLiteDb, offersHistoryQuery);
         }
@@ -399,6 +399,7 @@ public class Database
         Dictionary<string, int> result = new Dictionary<string, int>();
         result.Add("success", 0);
         result.Add("value", 0);
+        SQLiteQuery query = null;
 
         try
         {
@@ -410,15 +411,13 @@ public class Database
 
             Open();
 
-            SQLiteQuery query = new SQLiteQuery(sqLiteDb, condition.query);
+            query = new SQLiteQuery(sqLiteDb, condition.query);
             query.Step();
 
             result ["value"] = (int)query.GetInteger("result");
             result ["success"] = 1;
 
             Logger.LogFormat("CheckOfferCondition - result {0}", "DATABASE", result);
-
-            query.Release();
         }
         catch (System.Exception exc)
         {
@@ -427,6 +426,10 @@ public class Database
         }
         finally
         {
+            if (query != null)
+            {
+                query.Release();
+            }
             Close();
         }
 
@@ -466,11 +469,12 @@ public class Database
         {
             Open();
 
-            string getLastSessionEnd = "SELECT started_at FROM Sessions ORDER BY id DESC LIMIT 1;";
+            // A session that never recorded its end (ended_at 0) counts from its start.
+            string getLastSessionEnd = "SELECT max(started_at, ended_at) AS ended_at FROM Sessions ORDER BY id DESC LIMIT 1;";
             SQLiteQuery query = new SQLiteQuery(sqLiteDb, getLastSessionEnd);
             query.Step();
 
-            result = query.GetInteger("started_at");
+            result = query.GetInteger("ended_at");
 
             query.Release();
         }
@@ -590,7 +594,7 @@ public class Database
         sqLiteDb.Open(filePath);
     }
 
-    private void Close()
+    public void Close()
     {
         sqLiteDb.Close();
     }

@@ -168,6 +168,7 @@ public class FacebookWrapper : IFacebookWrapper
         {
             IsAuntificated = true;
             OnLoginSucceed();
+            WasFacebookLogin = true;
             PersistenceManager.SetInt(FACEBOOK_LOGGIN_KEY, 1);
             PersistenceManager.Save();
         }

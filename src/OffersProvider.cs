@@ -1072,7 +1072,7 @@ public class OffersProvider
 
         try
         {
-            if (SPECIAL_PRICE_TIER_KEY.Equals(item.Data.category))
+            if (SPECIAL_PRICE_TIER_KEY.Equals(item.Data.category) && priceFlow.specialFactor != 0)
             {
                 factor *= priceFlow.specialFactor;
             }
@@ -1213,6 +1213,7 @@ public class OffersProvider
         }
         catch (Exception e)
         {
+            this.offerIDs_Pool = new string[0];
             RaldanoBridge.SendEvent(string.Format("InitProdOffers - Invalid Offers Pool{0}", e.Message));
             Logger.LogErrorFormat("FAILURE InitProdOffers error - - Invalid Offers Pool: {0}", LogChannelName, e.Message);
         }

@@ -190,7 +190,7 @@ public class RaldanoBridge : BaseGenericSingleton<RaldanoBridge>, IOffersConfigu
             ",  \"curr_step_virtual_override\"  : \"4\",\"conditions\": [{\"query\":\"select 1 as result\",\"op\": \"=\",\"value\": 1}] ,  \"locale\" : \"*\" , \"country\"  : \"*\"  } , " +
             "\"extra_coins_prince\" : {\"category\" : \"special\"  , \"ui_data\":" +
             DebugOffersProvider.GetExtraOfferPrince() +
-            ", \"curr_step_virtual_override\"  : \"2\"  , \"conditions\": [{\"query\":\"select count (*) as result from Purchases\",\"op\": \"=\",\"value\": 0},{\"query\":\"select launch_day as result from Sessions order by id desc limit 1\",\"op\":\"=\",\"value\":1}] , \"locale\" : \"*\" , \"tier_20\"  : \"*\"  } ," +
+            ", \"curr_step_virtual_override\"  : \"2\"  , \"conditions\": [{\"query\":\"select count (*) as result from Purchases\",\"op\": \"=\",\"value\": 0},{\"query\":\"select launch_day as result from Sessions order by id desc limit 1\",\"op\":\"=\",\"value\":1}] , \"locale\" : \"*\" , \"country\"  : \"*\"  } ," +
             "\"extra_coins_lakshmi\" : {\"category\" : \"special\" , \"ui_data\":" +
             DebugOffersProvider.GetExtraOfferLakshmi() +
             ", \"curr_step_virtual_override\"  : \"2\"  , \"conditions\": [{\"query\":\"select count (*) as result from Purchases\",\"op\": \"=\",\"value\": 0},{\"query\":\"select launch_day as result from Sessions order by id desc limit 1\",\"op\":\"=\",\"value\":1}] , \"locale\" : \"*\" , \"country\"  : \"*\"  } ," +
@@ -655,6 +655,7 @@ public class RaldanoBridge : BaseGenericSingleton<RaldanoBridge>, IOffersConfigu
         }
         needToPreloadAfterUnpause = false;
         string info = GetAdditionalSyncInfo();
+        ClearCurrentSync();
         DeserealizeAndLoadTexture(info);
     }
 

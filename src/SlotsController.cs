@@ -31,10 +31,12 @@ public class SlotsController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// slotColumns is indexed against columns, so it must not be longer than columns.
+	/// slotColumns is indexed against columns, so it must not be longer than columns; the columns
+	/// past it do not spin and count as finished.
 	/// </summary>
 	public void Animate(SlotColumn[] slotColumns)
 	{
+		columnsFinished = columns.Length - slotColumns.Length;
 		for (var i = 0; i < slotColumns.Length; i++)
 		{
 			var column = columns[i];
@@ -50,6 +52,7 @@ public class SlotsController : MonoBehaviour
 	/// </summary>
 	public void AnimateDramatically(SlotColumn[] slotColumns, int columnNumberWithSecondScatter)
 	{
+		columnsFinished = columns.Length - slotColumns.Length;
 		for (var i = 0; i <= columnNumberWithSecondScatter; i++)
 		{
 			var column = columns[i];

@@ -108,8 +108,8 @@ public class SyncGameInfo : IDisposable
     /// </summary>
     private IEnumerator LoadIconAndSplash(Texture2D defaultTexture, Texture2D defaultSplash)
     {
-        yield return contextBehaviour.StartCoroutine(LoadIcon(defaultTexture));
-        yield return contextBehaviour.StartCoroutine(LoadSplash(defaultSplash));
+        yield return LoadIcon(defaultTexture);
+        yield return LoadSplash(defaultSplash);
         Logger.Log("Preload finished", "ADVERTIZER");
     }
 }

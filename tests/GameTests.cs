@@ -41,6 +41,15 @@ public class GameTests : WorldTest
         }
 
         WaitFor(() => Label("OdometerLabel") == logic.Coins.Value.ToString());
+
+        // Fewer columns than reels finish too, and so does the next full spin.
+        var reelsFinished = 0;
+        var spun = finished;
+        slots.AnimationFinish += () => reelsFinished++;
+        slots.Animate(logic.Columns.Take(3).ToArray());
+        WaitFor(() => reelsFinished == 1 && finished == spun + 1);
+        Spin();
+        Assert.Equal(2, reelsFinished);
     }
 
     [Fact]

@@ -253,6 +253,15 @@ public class OffersTests : WorldTest
         Assert.Equal(4, Scalar("select count(*) as result from Offers where type = 0"));
     }
 
+    [Fact]
+    public void ABrokenOffersPoolLeavesNoOffersButThePriceFlows()
+    {
+        var provider = new OffersProvider(new TestConfig { Pool = "not json" }, new Database());
+
+        Assert.False(provider.INIT_DATA_ERROR);
+        Assert.Equal("special_tier_5", Tier(provider, "{category:'special',curr_step_virtual_override:2}").real_product_is);
+    }
+
     // ---- Rules: Database ----
 
     [Theory]
@@ -280,16 +289,27 @@ public class OffersTests : WorldTest
         offer.Id = "say \"hi\"";
         database.RecordOfferShow(offer, ScenarioLocation.Unpause, new ProductInfo { real_product_is = "regular_tier_7" }, 500, 1, 0);
         database.RecordPurchase("regular_tier_7", 0);
+        offer.CategoryType = OfferCategoryType.Advertisement;
+        database.RecordOfferShow(offer, ScenarioLocation.Unpause, null, 500, 0, 0);
         database.RecordTouch(15);
         database.RecordEndSession();
+        // A session of 1000 seconds: the next one counts its absence from this one's end.
+        Scalar("update Sessions set started_at = started_at - 1000 returning 0 as result");
         new Database().RecordStartSession(2, 2);
+
+        var history = database.GetOffersHistory(5, OfferCategoryType.Advertisement);
+        Assert.True(history.Step());
+        Assert.Equal(2, history.GetInteger("id"));
+        Assert.False(history.Step());
+        history.Release();
+        database.Close();
 
         // A purchase only counts after an offer was shown.
         Assert.Equal(1, Scalar("select count(*) as result from Purchases where offer_id = 1 and session_id = 1 and status = 0"));
         Assert.Equal(1, Scalar("select count(*) as result from Offers where config_id = 'say \"hi\"' and price_tier = 7 and game_balance = 500 and location_id = 1"));
         Assert.Equal(1, Scalar("select count(*) as result from Touches where session_id = 1 and type_id = 15"));
         Assert.Equal(1, Scalar("select count(*) as result from Sessions where id = 1 and ended_at > 0 and passed_since_previous = 0"));
-        Assert.Equal(1, Scalar("select count(*) as result from Sessions where id = 2 and launch_day = 2 and passed_since_previous >= 0"));
+        Assert.Equal(1, Scalar("select count(*) as result from Sessions where id = 2 and launch_day = 2 and passed_since_previous between 0 and 100"));
     }
 
     // ---- Rules: TimeOffer, OffersUtils ----
@@ -379,6 +399,7 @@ public class OffersTests : WorldTest
     {
         public readonly Dictionary<string, string> Locations = new Dictionary<string, string>();
         public readonly Dictionary<string, string> Offers = new Dictionary<string, string>();
+        public string Pool;
 
         public string GetOD_LC(string location)
         {
@@ -388,7 +409,7 @@ public class OffersTests : WorldTest
 
         public string GetOffersPool()
         {
-            return JsonConvert.SerializeObject(Offers.Keys);
+            return Pool ?? JsonConvert.SerializeObject(Offers.Keys);
         }
 
         public string GetOfferData(string offerId)

@@ -128,12 +128,14 @@ public class ResourcesTests : WorldTest
     [InlineData("ui/menu/", "menu", "ui\\menu")]
     [InlineData("Shop", "shop", "shop")]
     [InlineData("ui/other", null, null)]
+    [InlineData("ui/icons/gem", "icons", "ui\\icons\\gem")]
     public void MapFindsTheMostSpecificBundleForAPath(string assetPath, string bundleName, string relativePath)
     {
         var map = new AssetBundlesMap(Config(
             Bundle("menu", "ui/menu"),
             Bundle("menus", "UI/Menus/"),
-            Bundle("shop", "Shop.prefab")));
+            Bundle("shop", "Shop.prefab"),
+            Bundle("icons", "ui/icons/coin.png", "ui/icons/gem.png")));
 
         string relative;
         var bundle = map.FindBundleByPath(assetPath, out relative);
@@ -148,7 +150,7 @@ public class ResourcesTests : WorldTest
         var map = new AssetBundlesMap(Config(Bundle("menu", "ui/menu")));
 
         Assert.Throws<InvalidOperationException>(() => map.FindBundleByName("shop"));
-        Assert.Throws<InvalidOperationException>(() => new AssetBundlesMap(Config(Bundle("menu", "ui/menu", "ui/shop"))));
+        Assert.Throws<InvalidOperationException>(() => new AssetBundlesMap(Config(Bundle("menu", "ui/menu"), Bundle("menu", "ui/shop"))));
 
         Assert.Equal("http://cdn.local/x.data", map.CreateAssetBundleDataByUrl("http://cdn.local/x.data", 1));
         map.CreateAssetBundleDataByUrl("http://cdn.local/x.data", 2);

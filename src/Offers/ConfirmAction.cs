@@ -8,7 +8,7 @@ public class ConfirmAction : CloseAction
 	public ConfirmAction(ActionData data, UIElement[] elements, long reward) : base(data, elements)
 	{
 		long num = reward;
-		InitializeLabel("LabelId", num.ToString("0,0"));
+		InitializeLabel("LabelId", num.ToString("#,0"));
 	}
 }
 }

@@ -197,11 +197,12 @@ public class OffersManager : BaseGenericSingleton<OffersManager>
 
 	private void TimerIcon_ButtonClick()
 	{
-		// The tray icon only opens the timed offer when no queue is running, so the two never
-		// share the popup.
+		// The tray icon only opens the timed offer when no queue is running, and its offer holds an
+		// empty queue while shown, so the two never share the popup.
 		if (currentOffersQueue == null && HasValidTimeOffer())
 		{
 			currentLocation = ScenarioLocation.Tray;
+			currentOffersQueue = new Queue<OfferItem>();
 			StartCoroutine(ShowTimeOffer(currentTimeOffer));
 		}
 	}

@@ -113,7 +113,7 @@ namespace Assets.Scripts.Controllers.AssetBundles.Entities
             // Extensions are dropped so a file entry matches asset paths given without one.
             if (Path.HasExtension(path))
             {
-                path = Path.GetFileNameWithoutExtension(path);
+                path = Path.ChangeExtension(path, null);
             }
 
             var normalizedPath = NormalizePath(path);
@@ -125,9 +125,9 @@ namespace Assets.Scripts.Controllers.AssetBundles.Entities
                 assetBundlesPathList.Add(normalizedPath);
             }
 
-            // Each bundle may own many paths, so this also throws when the same bundle lists a
-            // second path.
-            if (assetBundlesByName.ContainsKey(assetBundleData.Name))
+            // Each bundle may own many paths; only another bundle of the same name throws.
+            AssetBundleData namedBundle;
+            if (assetBundlesByName.TryGetValue(assetBundleData.Name, out namedBundle) && namedBundle != assetBundleData)
             {
                 Logger.LogErrorFormat("There're multiple asset bundles with the same name: {0}", "ASSET_BUNDLES", assetBundleData.Name);
                 throw new System.InvalidOperationException("There're multiple asset bundles with the same name: " + assetBundleData.Name);
